@@ -99,11 +99,9 @@ namespace AddressView
                     textline1 = textline1 + (char)0x0A;
                 }
                 string workstr1 = textline1;
-                workstr1.Replace("\r", "");
-                workstr1.Replace("\n", "");
-                // Replace returns a new string that is not assigned, so workstr1 still carries its
-                // "\r\n" here. This branch is taken only for a string that was already empty,
-                // which cannot happen once "\r\n" has been appended.
+                workstr1 = workstr1.Replace("\r", "");
+                workstr1 = workstr1.Replace("\n", "");
+                // An empty line ends the header of the message or of a MIME part.
                 if (workstr1 == "")
                 {
                     if (header && is_multipart_mime_message)
@@ -116,17 +114,16 @@ namespace AddressView
                     mimeheader = false;
                     maybe_end_of_header_found = false;
                 }
-                // TrimEnd strips the "\r\n", so a blank line becomes "" here. A blank line inside
-                // the header only marks a possible end. The header is closed later, when the next
+                // TrimEnd turns a line of only spaces or tabs into "". Inside the header such a
+                // line only marks a possible end. The header is closed later, when the next
                 // non-empty line has no colon.
                 workstr1 = workstr1.TrimEnd();
                 if ((header == true) && (workstr1 == ""))
                 {
                     maybe_end_of_header_found = true;
                 }
-                // Ends the header when a blank line is followed by a line with no ':'. A blank
-                // line followed by "Name: value" keeps the header open, so a body line that
-                // contains a colon is still treated as a header.
+                // Ends the header when a line of only spaces or tabs is followed by a line with
+                // no ':'. Followed by "Name: value", it keeps the header open.
                 if ((header == true) && (maybe_end_of_header_found == true) && (workstr1 != "") && (workstr1.IndexOf(":") < 0))
                 {
                     if (header && is_multipart_mime_message)
@@ -191,8 +188,7 @@ namespace AddressView
                     }
 
 
-                    // The Replace result is discarded, so "=5f" stays in curval.
-                    curval.Replace("=5f", "_");
+                    curval = curval.Replace("=5f", "_");
 
                     curval = curval.Trim();
                     if (current_keyword == "MESSAGE-ID")
