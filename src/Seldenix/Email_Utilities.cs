@@ -182,10 +182,7 @@ namespace Seldenix
                     && (tempaddress.IndexOf("@", 0) < tempaddress.Length - 1))
                 {
                     string domainpart = tempaddress.Substring(tempaddress.IndexOf("@", 0) + 1);
-                    // IndexOf <= 0 also accepts a domain that starts with '@', such as "a@@b.c".
-                    // Parse_Mailaddress rejects only an '@' after the first domain character in
-                    // the same way.
-                    if ((domainpart.IndexOf("@", 0) <= 0)
+                    if ((domainpart.IndexOf("@", 0) < 0)
                         && (domainpart.IndexOf(".", 0) > 0)
                         && (domainpart.Substring(0, 1) != "_")
                         && (domainpart.Substring(domainpart.Length - 1) != "_")
@@ -245,7 +242,7 @@ namespace Seldenix
             if ((tempaddress.IndexOf("@", 0) > 0) == false) return false;
             if ((tempaddress.IndexOf("@", 0) < tempaddress.Length - 1) == false) return false;
             string workstr2 = tempaddress.Substring(tempaddress.IndexOf("@", 0) + 1);
-            if ((workstr2.IndexOf("@", 0) > 0) == true) return false;
+            if ((workstr2.IndexOf("@", 0) >= 0) == true) return false;
             if ((workstr2.IndexOf(".", 0) > 0) == false) return false;
             if ((workstr2.Substring(0, 1) == "_") == true) return false;
             if ((workstr2.Substring(workstr2.Length - 1) == "_") == true) return false;
