@@ -239,6 +239,9 @@ namespace Base26Calculations
             if (first.sign_negative && !second.sign_negative)
                 return false;
 
+            if (first.sign_negative && second.sign_negative)
+                return (new Base26(second.value) > new Base26(first.value));
+
             if (first.value.Length > second.value.Length)
                 return true;
 
