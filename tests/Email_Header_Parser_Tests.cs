@@ -30,6 +30,7 @@ namespace AddressView
 
             Assert.Equal(new[] { "rcpt@example.org", "bob@example.org", "carl@example.net" },
                 Seldenix.Email_Utilities.Parse_Mailaddresses(parser.TO_Headers).ToArray());
+            Assert.DoesNotContain("Part_1", parser.TO_Headers);
             Assert.Equal("bob@example.org", parser.TO_Header_only.Trim());
             Assert.Equal("ann@example.com", parser.FROM_Headers);
             Assert.Equal("Ann <ann@example.com>", parser.FROM_Headers_full.Trim());
