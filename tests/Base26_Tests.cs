@@ -16,6 +16,7 @@ namespace AddressView
             Assert.Equal("C", (new Base26("-B") + new Base26("D")).ToString());
             Assert.Equal("Z", (new Base26("BA") - new Base26("B")).ToString());
             Assert.Equal("-Z", (string)(new Base26("B") - new Base26("BA")));
+            Assert.Equal("A", (new Base26("-D") - new Base26("-D")).ToString());
             Assert.True(new Base26("-D") > new Base26("-F"));
             Assert.True(new Base26("-F") < new Base26("-D"));
             Assert.True(new Base26("-B") < new Base26("B"));

@@ -42,10 +42,18 @@ namespace AddressView
         }
 
         [Fact]
-        public void Multipart_body_without_boundary_keeps_mime_warning()
+        public void Mime_warning_is_cleared_only_by_a_known_boundary()
         {
             Email_Header_Parser parser = new Email_Header_Parser();
             parser.Parse_Multiline("From: a@example.com\r\nContent-Type: multipart/mixed; boundary=\"xyz123\"\r\n\r\nno parts here\r\n");
+            Assert.True(parser.mime_warning);
+
+            parser = new Email_Header_Parser();
+            parser.Parse_Multiline("Content-Type: multipart/mixed; boundary=abcd\r\n\r\n--abcd\r\n");
+            Assert.False(parser.mime_warning);
+
+            parser = new Email_Header_Parser();
+            parser.Parse_Multiline("Content-Type: multipart/mixed; boundary=\r\n \"xyz123\"\r\n\r\nno parts here\r\n");
             Assert.True(parser.mime_warning);
         }
 

@@ -136,6 +136,12 @@ namespace AddressView
                     maybe_end_of_header_found = false;
                     mimeheader = false;
                 }
+                // A Received header that comes last is flushed when the header ends.
+                if ((header == false) && (cur_Received_for_Header != ""))
+                {
+                    TO_Headers = TO_Headers + no_backslashes(parse_received_for(cur_Received_for_Header));
+                    cur_Received_for_Header = "";
+                }
 
                 string workstr = workstr1;
                 workstr = workstr.ToLower();
@@ -160,9 +166,8 @@ namespace AddressView
                         && (curtag.Length > 0) && ((curtag[0] >= 'A') && (curtag[0] <= 'Z')))
                         {
                             // Received values are collected across continuation lines. The "for"
-                            // recipients are pulled out only when the next header tag starts, so a
-                            // Received header that comes last in the header is never flushed into
-                            // TO_Headers.
+                            // recipients are pulled out when the next header tag starts, or when
+                            // the header ends.
                             if (current_keyword == "RECEIVED")
                             {
                                 TO_Headers = TO_Headers + no_backslashes(parse_received_for(cur_Received_for_Header));
@@ -217,7 +222,7 @@ namespace AddressView
                     // continuation line that holds an address overwrites the earlier one.
                     if (current_keyword == "FROM")
                     {
-                        curval.Replace('\\', '/');
+                        curval = curval.Replace('\\', '/');
                         System.Collections.ArrayList adrs_in_from = Seldenix.Email_Utilities.Parse_Mailaddresses(curval);
                         if (adrs_in_from.Count > 0)
                         {
@@ -252,9 +257,8 @@ namespace AddressView
                         TO_Headers = TO_Headers + no_backslashes(curval) + " ";
                     if ((current_keyword == "RESENT-TO") && (Enable_Header[3] == true))
                         TO_Headers = TO_Headers + no_backslashes(curval) + " ";
-                    // X-RESENT-TO is the only target header appended without no_backslashes.
                     if ((current_keyword == "X-RESENT-TO") && (Enable_Header[4] == true))
-                        TO_Headers = TO_Headers + curval + " ";
+                        TO_Headers = TO_Headers + no_backslashes(curval) + " ";
                     if ((current_keyword == "RCPT-TO") && (Enable_Header[5] == true))
                         TO_Headers = TO_Headers + no_backslashes(curval) + " ";
                     if ((current_keyword == "X-RCPT-TO") && (Enable_Header[6] == true))
@@ -276,8 +280,8 @@ namespace AddressView
                     if ((current_keyword == "X-ENVELOPE-TO") && (Enable_Header[14] == true))
                         TO_Headers = TO_Headers + no_backslashes(curval) + " ";
                     // X-AF-ENVELOPE-TO and X-DEDE-ENVELOPE-TO share switch 14 with X-ENVELOPE-TO.
-                    // X-AF-ENVELOPE-TO is also tested against switch 32 further down, so with both
-                    // switches on its value is appended twice.
+                    // Switch 32 further down adds X-AF-ENVELOPE-TO only while switch 14 is off, so
+                    // its value is appended once.
                     if ((current_keyword == "X-AF-ENVELOPE-TO") && (Enable_Header[14] == true))
                         TO_Headers = TO_Headers + no_backslashes(curval) + " ";
                     if ((current_keyword == "X-DEDE-ENVELOPE-TO") && (Enable_Header[14] == true))
@@ -322,7 +326,7 @@ namespace AddressView
                         TO_Headers = TO_Headers + no_backslashes(curval) + " ";
                     if ((current_keyword == "X-TSUMCOR-FOR") && (Enable_Header[31] == true))
                         TO_Headers = TO_Headers + no_backslashes(curval) + " ";
-                    if ((current_keyword == "X-AF-ENVELOPE-TO") && (Enable_Header[32] == true))
+                    if ((current_keyword == "X-AF-ENVELOPE-TO") && (Enable_Header[32] == true) && (Enable_Header[14] == false))
                         TO_Headers = TO_Headers + no_backslashes(curval) + " ";
                     if ((current_keyword == "X-FORWARDED-TO") && (Enable_Header[33] == true))
                         TO_Headers = TO_Headers + no_backslashes(curval) + " ";
@@ -395,11 +399,11 @@ namespace AddressView
                         if (workstr.IndexOf("boundary=") > -1)
                         {
                             int suspected_beginning = workstr.IndexOf("boundary=");
-                            // The offset 9 + 1 skips "boundary=" plus one more character, which is
-                            // meant to be an opening quote. For an unquoted boundary this drops
-                            // its first character. The value is lower-cased, and only values
-                            // longer than 3 characters are kept.
-                            string suspected_boundary = workstr.Substring(suspected_beginning + 9 + 1);
+                            // The offset 9 skips "boundary=", then an opening quote is dropped.
+                            // The value is lower-cased, and only values longer than 3 characters
+                            // are kept.
+                            string suspected_boundary = workstr.Substring(suspected_beginning + 9);
+                            suspected_boundary = suspected_boundary.TrimStart('"');
                             if (suspected_boundary.IndexOf("\"") > -1)
                                 suspected_boundary = suspected_boundary.Substring(0, suspected_boundary.IndexOf("\""));
                             if (suspected_boundary.Length > 3)

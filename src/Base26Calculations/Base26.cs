@@ -117,7 +117,8 @@ namespace Base26Calculations
                 Base26  sec = new Base26(second.ToString());
                 sec.changesign();
                 ret_val = fir - sec;
-                ret_val.changesign();
+                if (ret_val.value != "A")
+                    ret_val.changesign();
             }
             else if (first.sign_negative && !second.sign_negative)
             {

@@ -11,7 +11,7 @@ namespace Seldenix
         public static bool IsValidEmail(string email)
         {
             string MatchEmailPattern =
-                @"^[a-zA-Z0-9][\w\.-]*[a-zA-Z0-9]@[a-zA-Z0-9][\w\.-]*[a-zA-Z0-9]\.[a-zA-Z][a-zA-Z\.]*[a-zA-Z]$";
+                @"^[a-zA-Z0-9]([\w\.-]*[a-zA-Z0-9])?@[a-zA-Z0-9]([\w\.-]*[a-zA-Z0-9])?\.[a-zA-Z][a-zA-Z\.]*[a-zA-Z]$";
 
             Regex Rx = new Regex(MatchEmailPattern, RegexOptions.IgnorePatternWhitespace);
             bool ret = false;

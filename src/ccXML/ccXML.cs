@@ -83,7 +83,7 @@ namespace ccXML
 
         void Write_to_TextWriter(TextWriter outfile)
         {
-            outfile.WriteLine("<?xml version = \"1.0\" encoding = \"ISO-8859-1\" standalone = \"yes\" ?>");
+            outfile.WriteLine("<?xml version = \"1.0\" encoding = \"UTF-8\" standalone = \"yes\" ?>");
             RootElement.Write_to_file(outfile, 0);
             outfile.Close();
         }
@@ -138,10 +138,11 @@ namespace ccXML
             ccXML_Element find_entry;
             find_entry = ccGetProfileValue(section, entry);
 
-            if (find_entry == null)
+            int result;
+            if (find_entry == null || !int.TryParse(find_entry.tostring(), out result))
                 return (defaultvalue);
 
-            return (find_entry.toint());
+            return (result);
         }
 
         public long ccGetProfileLong(String section, String entry, long defaultvalue)
@@ -149,10 +150,11 @@ namespace ccXML
             ccXML_Element find_entry;
             find_entry = ccGetProfileValue(section, entry);
 
-            if (find_entry == null)
+            long result;
+            if (find_entry == null || !long.TryParse(find_entry.tostring(), out result))
                 return (defaultvalue);
 
-            return (find_entry.tolong());
+            return (result);
         }
 
         public bool ccGetProfileBool(String section, String entry, bool defaultvalue)
@@ -312,14 +314,14 @@ namespace ccXML
         {
             this.Name = from.Name;
             this.Value = from.Value;
-            this.sub_elements = from.sub_elements;
+            this.sub_elements = new System.Collections.Generic.List<ccXML_Element>(from.sub_elements);
         }
 
         public void CopyFrom(ccXML_Element from)
         {
             this.Name = from.Name;
             this.Value = from.Value;
-            this.sub_elements = from.sub_elements;
+            this.sub_elements = new System.Collections.Generic.List<ccXML_Element>(from.sub_elements);
         }
 
         //Gets an XMLElement in this element by name.
