@@ -411,7 +411,6 @@ namespace AddressView
                                 mime_boundaries.Add(suspected_boundary);
                             }
                         }
-                        // 2.1.5.1a
                         if (workstr.IndexOf("name=") > -1)
                         {
                             int suspected_beginning = workstr.IndexOf("name=");
@@ -428,7 +427,6 @@ namespace AddressView
                             Current_Line_contains_filename = true;
                         }
                     }
-                    // 2.1.5.1
                     if (mime_current_keyword == "CONTENT-DISPOSITION")
                     {
                         if (workstr.IndexOf("name=") > -1)
