@@ -60,17 +60,14 @@ namespace AddressView
         }
         public bool[] Enable_Header = new bool[100];
         /// <summary>
-        /// Splits only on '\n'. The Replace result is discarded, so each piece keeps any trailing
-        /// '\r' and gains another "\r\n" before Parse_Line sees it.
+        /// Splits on '\n', drops each piece's '\r' and hands it to Parse_Line with "\r\n".
         /// </summary>
         public void Parse_Multiline(string multilines)
         {
-            string multi = multilines;
-            string[] res = multi.Split('\n');
+            string[] res = multilines.Split('\n');
             foreach (string s in res)
             {
-                s.Replace("\r", "");
-                Parse_Line(s + "\r\n");
+                Parse_Line(s.Replace("\r", "") + "\r\n");
             }
         }
         /// <summary>
@@ -95,8 +92,8 @@ namespace AddressView
                 if(multiline.Length > 0 && multiline[0]=='\n')
                 {
                     multiline = multiline.Substring(1);
-                    textline1 = textline1 + (char)0x0D;
-                    textline1 = textline1 + (char)0x0A;
+                    textline1 = textline1 + '\r';
+                    textline1 = textline1 + '\n';
                 }
                 string workstr1 = textline1;
                 workstr1 = workstr1.Replace("\r", "");
@@ -301,7 +298,7 @@ namespace AddressView
                     if ((current_keyword == "TO") && (Enable_Header[21] == true))
                         TO_Headers = TO_Headers + no_backslashes(curval) + " ";
                     // TO_Header_only collects the TO value regardless of Enable_Header.
-                    if ((current_keyword == "TO"))
+                    if (current_keyword == "TO")
                         TO_Header_only = TO_Header_only + curval + " ";
                     // CC and BCC share switch 22.
                     if ((current_keyword == "CC") && (Enable_Header[22] == true))
@@ -361,7 +358,7 @@ namespace AddressView
                     // REFERENCES continuation lines lack the "references:" prefix. Every folded
                     // line of a References header therefore sets this flag, while the first line
                     // does not.
-                    if ((current_keyword == "REFERENCES"))
+                    if (current_keyword == "REFERENCES")
                     {
                         //handle bogus messageid in reference:
                         if (workstr.IndexOf("references:") < 0)
@@ -416,7 +413,7 @@ namespace AddressView
                             int suspected_beginning = workstr.IndexOf("name=");
                             string suspected_attachement_name = workstr.Substring(suspected_beginning + 5);
                             suspected_attachement_name = suspected_attachement_name.Trim();
-                            suspected_attachement_name = suspected_attachement_name.TrimStart(('"'));
+                            suspected_attachement_name = suspected_attachement_name.TrimStart('"');
                             if (suspected_attachement_name.IndexOf("\"") > -1)
                                 suspected_attachement_name =
                                     suspected_attachement_name.Substring(0, suspected_attachement_name.IndexOf("\""));
@@ -434,7 +431,7 @@ namespace AddressView
                             int suspected_beginning = workstr.IndexOf("name=");
                             string suspected_attachement_name = workstr.Substring(suspected_beginning + 5);
                             suspected_attachement_name = suspected_attachement_name.Trim();
-                            suspected_attachement_name = suspected_attachement_name.TrimStart(('"'));
+                            suspected_attachement_name = suspected_attachement_name.TrimStart('"');
                             if (suspected_attachement_name.IndexOf("\"") > -1)
                                 suspected_attachement_name =
                                     suspected_attachement_name.Substring(0, suspected_attachement_name.IndexOf("\""));
@@ -471,9 +468,7 @@ namespace AddressView
 		}
         private string no_backslashes(string instr)
         {
-            string outstr = instr;
-            outstr = outstr.Replace('\\', '/');
-            return outstr;
+            return instr.Replace('\\', '/');
         }
         private string parse_received_for(string parsestr)
         {
@@ -526,15 +521,13 @@ namespace AddressView
                 }
 
 
-                string worksstr2 = "";
                 // Each token is parsed on its own, so '<', '>' and ';' around an address are
                 // removed by Parse_Mailaddresses.
-                worksstr2 = worksstr2 + Seldenix.Email_Utilities.ExtractMultipleAddressesfromEmailString(current_rec_line_component) + " ";
-                worksstr2 = worksstr2.Trim();
+                string adrs_in_component = Seldenix.Email_Utilities.ExtractMultipleAddressesfromEmailString(current_rec_line_component).Trim();
 
-                if ((worksstr2 != "") && (capture_mode == true))
+                if ((adrs_in_component != "") && (capture_mode == true))
                 {
-                    outstr = outstr + worksstr2 + " ";
+                    outstr = outstr + adrs_in_component + " ";
                 }
 
                 while ((workstr.Length > 0) && ((workstr.Substring(0, 1) == " ")
