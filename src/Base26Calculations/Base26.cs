@@ -52,15 +52,13 @@ namespace Base26Calculations
             {
                 Base26  fir = new Base26(first.ToString());
                 fir.changesign();
-                Base26  sec = second;
-                ret_val = sec - fir;
+                ret_val = second - fir;
             }
             else if (!first.sign_negative && second.sign_negative)
             {
-                Base26  fir = first;
                 Base26  sec = new Base26(second.ToString());
                 sec.changesign();
-                ret_val = fir - sec;
+                ret_val = first - sec;
             }
             else
             {
@@ -79,10 +77,10 @@ namespace Base26Calculations
                     int val1=0, val2=0, newdigit;
 
                     if (i < first.value.Length)
-                        val1 = (int) first.value[first.value.Length - 1 - i] - 65;
+                        val1 = first.value[first.value.Length - 1 - i] - 65;
 
                     if (i < second.value.Length)
-                        val2 = (int) second.value[second.value.Length - 1 - i] - 65;
+                        val2 = second.value[second.value.Length - 1 - i] - 65;
 
                     newdigit = val1 + val2 + carry;
                     carry = 0;
@@ -124,24 +122,20 @@ namespace Base26Calculations
             {
                 Base26  fir = new Base26(first.ToString());
                 fir.changesign();
-                Base26  sec = second;
-                ret_val = fir + sec;
+                ret_val = fir + second;
                 ret_val.changesign();
             }
             else if (!first.sign_negative && second.sign_negative)
             {
-                Base26  fir = first;
                 Base26  sec = new Base26(second.ToString());
                 sec.changesign();
-                ret_val = fir + sec;
+                ret_val = first + sec;
             }
             else
             {
-                Base26  fir = first;
-                Base26  sec = second;
-                if (sec > fir)
+                if (second > first)
                 {
-                    ret_val = sec - fir;
+                    ret_val = second - first;
                     ret_val.changesign();
                 }
                 else
@@ -161,10 +155,10 @@ namespace Base26Calculations
                         int val1=0, val2=0, newdigit;
 
                         if (i < first.value.Length)
-                            val1 = (int) first.value[first.value.Length - 1 - i] - 65;
+                            val1 = first.value[first.value.Length - 1 - i] - 65;
 
                         if (i < second.value.Length)
-                            val2 = (int) second.value[second.value.Length - 1 - i] - 65;
+                            val2 = second.value[second.value.Length - 1 - i] - 65;
 
                         newdigit = val1 - val2 - borrow;
                         borrow = 0;
