@@ -241,25 +241,25 @@ namespace Seldenix
             tempaddress = tempaddress.ToLower();
             if ((tempaddress.IndexOf("@", 0) > 0) == false) return false;
             if ((tempaddress.IndexOf("@", 0) < tempaddress.Length - 1) == false) return false;
-            string workstr2 = tempaddress.Substring(tempaddress.IndexOf("@", 0) + 1);
-            if ((workstr2.IndexOf("@", 0) >= 0) == true) return false;
-            if ((workstr2.IndexOf(".", 0) > 0) == false) return false;
-            if ((workstr2.Substring(0, 1) == "_") == true) return false;
-            if ((workstr2.Substring(workstr2.Length - 1) == "_") == true) return false;
-            if ((workstr2.Substring(0, 1) == "-") == true) return false;
-            if ((workstr2.Substring(workstr2.Length - 1) == "-") == true) return false;
-            if ((workstr2.Substring(0, 1) == ".") == true) return false;
-            if ((workstr2.Substring(workstr2.Length - 1) == ".") == true) return false;
-            string workstr3 = tempaddress.Substring(0, tempaddress.IndexOf("@", 0));
-            if ((workstr3.Length < 1) == true) return false;
-            if ((workstr3.Substring(workstr3.Length - 1) == "_") == true) return false;
-            if ((workstr3.Substring(0, 1) == "-") == true) return false;
-            if ((workstr3.Substring(workstr3.Length - 1) == "-") == true) return false;
-            if ((workstr3.Substring(0, 1) == ".") == true) return false;
-            if ((workstr3.Substring(workstr3.Length - 1) == ".") == true) return false;
+            string workdomain = tempaddress.Substring(tempaddress.IndexOf("@", 0) + 1);
+            if ((workdomain.IndexOf("@", 0) >= 0) == true) return false;
+            if ((workdomain.IndexOf(".", 0) > 0) == false) return false;
+            if ((workdomain.Substring(0, 1) == "_") == true) return false;
+            if ((workdomain.Substring(workdomain.Length - 1) == "_") == true) return false;
+            if ((workdomain.Substring(0, 1) == "-") == true) return false;
+            if ((workdomain.Substring(workdomain.Length - 1) == "-") == true) return false;
+            if ((workdomain.Substring(0, 1) == ".") == true) return false;
+            if ((workdomain.Substring(workdomain.Length - 1) == ".") == true) return false;
+            string worklocal = tempaddress.Substring(0, tempaddress.IndexOf("@", 0));
+            if ((worklocal.Length < 1) == true) return false;
+            if ((worklocal.Substring(worklocal.Length - 1) == "_") == true) return false;
+            if ((worklocal.Substring(0, 1) == "-") == true) return false;
+            if ((worklocal.Substring(worklocal.Length - 1) == "-") == true) return false;
+            if ((worklocal.Substring(0, 1) == ".") == true) return false;
+            if ((worklocal.Substring(worklocal.Length - 1) == ".") == true) return false;
             fulladdress = tempaddress;
-            localpart = workstr3;
-            domainpart = workstr2;
+            localpart = worklocal;
+            domainpart = workdomain;
             return true;
         }
 
@@ -288,14 +288,13 @@ namespace Seldenix
                 istr = istr.Substring(1);
             }
             if ((workstr.IndexOf("@", 0) >= 0) == true) return false;
-            string workstr2 = workstr;
-            if ((workstr2.IndexOf(".", 0) > 0) == false) return false;
-            if ((workstr2.Substring(0, 1) == "_") == true) return false;
-            if ((workstr2.Substring(workstr2.Length - 1) == "_") == true) return false;
-            if ((workstr2.Substring(0, 1) == "-") == true) return false;
-            if ((workstr2.Substring(workstr2.Length - 1) == "-") == true) return false;
-            if ((workstr2.Substring(0, 1) == ".") == true) return false;
-            if ((workstr2.Substring(workstr2.Length - 1) == ".") == true) return false;
+            if ((workstr.IndexOf(".", 0) > 0) == false) return false;
+            if ((workstr.Substring(0, 1) == "_") == true) return false;
+            if ((workstr.Substring(workstr.Length - 1) == "_") == true) return false;
+            if ((workstr.Substring(0, 1) == "-") == true) return false;
+            if ((workstr.Substring(workstr.Length - 1) == "-") == true) return false;
+            if ((workstr.Substring(0, 1) == ".") == true) return false;
+            if ((workstr.Substring(workstr.Length - 1) == ".") == true) return false;
             return true;
         }
         /// <summary>
