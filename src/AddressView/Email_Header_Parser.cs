@@ -235,10 +235,10 @@ namespace AddressView
                     || (current_keyword == "RETURN-PATH")
                     )
                     {
-                        System.Collections.ArrayList adrs_in_from4 = Seldenix.Email_Utilities.Parse_Mailaddresses(curval);
-                        if (adrs_in_from4.Count > 0)
+                        System.Collections.ArrayList adrs_in_sender_header = Seldenix.Email_Utilities.Parse_Mailaddresses(curval);
+                        if (adrs_in_sender_header.Count > 0)
                         {
-                            string adr = (string)adrs_in_from4[0];
+                            string adr = (string)adrs_in_sender_header[0];
                             if (FROM_Headers.Trim() == "")
                             {
                                 FROM_Headers = adr;
